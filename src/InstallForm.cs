@@ -231,7 +231,7 @@ namespace MiroLix
 
                 string msg = "Đã cài PRIRIREN Legend " + release.Version + ". Mở app rồi dán khóa kích hoạt.";
                 if (!Setup.HasMuMu())
-                    msg += "\nMáy chưa có MuMuPlayer: xem hướng dẫn cài ở app-guide.example/huong-dan.";
+                    msg += "\nMáy chưa có MuMuPlayer: xem hướng dẫn cài ở " + Setup.GuideUrl + ".";
                 Finish(msg, true);
             }
             catch (SetupError e)
