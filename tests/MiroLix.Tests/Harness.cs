@@ -67,6 +67,12 @@ namespace MiroLix.Tests
             Assert.True(p.WaitForExit(60000), "MiroLix did not exit");
             return p;
         }
+
+        // The silent install as the tests run it: into D, without shortcuts or the uninstall entry.
+        public static Process SilentInstall(string server, string dir, string home)
+        {
+            return Run(Exe, "/silent /server " + server + " /dir \"" + dir + "\" /no-system", home);
+        }
     }
 
     // Starts the release server stand-in on a free port of 127.0.0.1.

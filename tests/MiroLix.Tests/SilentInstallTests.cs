@@ -11,7 +11,7 @@ namespace MiroLix.Tests
             string file = Harness.TempFile(300000), home = Harness.TempDir(), dir = Path.Combine(home, "D");
             using (var server = new ReleaseStub(file, "2.0.1-beta+7"))
             {
-                var p = Harness.Run(Harness.Exe, "/silent /server " + server.Url + " /dir \"" + dir + "\" /no-system", home);
+                var p = Harness.SilentInstall(server.Url, dir, home);
                 Assert.Equal("", p.StandardError.ReadToEnd());
                 Assert.Equal(0, p.ExitCode);
                 Assert.Equal("2.0.1-beta+7\n", p.StandardOutput.ReadToEnd().Replace("\r", ""));
@@ -24,24 +24,22 @@ namespace MiroLix.Tests
         public void SilentInstallFailuresGiveTheirExitCodes()
         {
             string home = Harness.TempDir(), dir = Path.Combine(home, "D");
-            string args = " /dir \"" + dir + "\" /no-system";
-
             using (var server = new ReleaseStub())
             {
-                var p = Harness.Run(Harness.Exe, "/silent /server " + server.Url + args, home);
+                var p = Harness.SilentInstall(server.Url, dir, home);
                 Assert.Equal(2, p.ExitCode);
                 Assert.Equal("", p.StandardOutput.ReadToEnd());
                 Assert.Contains("Máy chủ chưa có bản PRIRIREN Legend nào để tải", p.StandardError.ReadToEnd());
             }
 
-            Assert.Equal(2, Harness.Run(Harness.Exe, "/silent /server http://127.0.0.1:" + Harness.FreePort() + args, home).ExitCode);
+            Assert.Equal(2, Harness.SilentInstall("http://127.0.0.1:" + Harness.FreePort(), dir, home).ExitCode);
 
             // The stand-in advertises the file as it was at its start; changed bytes no longer match.
             string file = Harness.TempFile(200000);
             using (var server = new ReleaseStub(file))
             {
                 File.WriteAllBytes(file, new byte[200000]);
-                var p = Harness.Run(Harness.Exe, "/silent /server " + server.Url + args, home);
+                var p = Harness.SilentInstall(server.Url, dir, home);
                 Assert.Equal(3, p.ExitCode);
                 Assert.Equal("", p.StandardOutput.ReadToEnd());
             }

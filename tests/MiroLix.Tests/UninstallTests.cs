@@ -26,7 +26,7 @@ namespace MiroLix.Tests
         {
             string home = Harness.TempDir(), dir = Path.Combine(home, "D");
             using (var server = new ReleaseStub(Harness.TempFile(1000)))
-                Assert.Equal(0, Harness.Run(Harness.Exe, "/silent /server " + server.Url + " /dir \"" + dir + "\" /no-system", home).ExitCode);
+                Assert.Equal(0, Harness.SilentInstall(server.Url, dir, home).ExitCode);
             string data = Path.Combine(home, ".local", "share", Setup.AppName);
             Directory.CreateDirectory(data);
             File.WriteAllText(Path.Combine(data, "settings.json"), "{}");
