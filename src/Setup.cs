@@ -364,8 +364,8 @@ namespace MiroLix
             finally { Marshal.FinalReleaseComObject(shell); }
         }
 
-        // Removes the app and, if asked, its data folder. The running uninstaller
-        // cannot delete itself, so a hidden cmd removes it after a short pause.
+        // Removes the app and, if asked, its data folder. The folder's uninstaller may be the
+        // running one, which cannot delete itself, so a hidden cmd removes it after a short pause.
         public static void RemoveFiles(string dir, bool removeData)
         {
             TryDelete(Path.Combine(dir, ExeName));
@@ -374,11 +374,11 @@ namespace MiroLix
                 try { Directory.Delete(DataDir(), true); }
                 catch (Exception) { }
             }
-            string self = Assembly.GetExecutingAssembly().Location;
+            string uninstaller = Path.Combine(dir, UninstallerName);
             // ping sends 3 echoes about a second apart, giving roughly 2 seconds for this process
             // to exit and release its exe. rmdir without /s only removes the folder if it is empty
             // by then.
-            string arg = "/c ping 127.0.0.1 -n 3 >nul & del /f /q \"" + self + "\" & rmdir \"" + dir + "\"";
+            string arg = "/c ping 127.0.0.1 -n 3 >nul & del /f /q \"" + uninstaller + "\" & rmdir \"" + dir + "\"";
             var psi = new ProcessStartInfo("cmd.exe", arg);
             psi.CreateNoWindow = true;
             psi.UseShellExecute = false;
@@ -496,7 +496,7 @@ namespace MiroLix
                 return ExitOk;
             }
             if (Flag(args, "/silent"))
-                return Silent(server, Arg(args, "/dir") ?? DefaultDir(), Flag(args, "/no-system"));
+                return Silent(server, Arg(args, "/dir") ?? InstalledDir() ?? DefaultDir(), Flag(args, "/no-system"));
 
             // Has to run before any window is created. Failure is ignored so setup still runs
             // unscaled.

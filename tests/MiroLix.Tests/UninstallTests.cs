@@ -13,12 +13,20 @@ namespace MiroLix.Tests
 {
     public class UninstallTests
     {
-        // The running uninstaller is removed by the cmd.exe stand-in, so each run gets its own copy.
+        // A copy of the uninstaller outside the install folder, as a downloaded setup would be.
         static string Uninstaller()
         {
             string copy = Path.Combine(Harness.TempDir(), Setup.UninstallerName);
             File.Copy(Harness.Exe, copy);
             return copy;
+        }
+
+        // The cmd.exe stand-in removes the folder about 2 seconds after the uninstaller exits.
+        static void AssertRemovedSoon(string dir)
+        {
+            var until = DateTime.Now.AddSeconds(10);
+            while (Directory.Exists(dir) && DateTime.Now < until) Thread.Sleep(100);
+            Assert.False(Directory.Exists(dir));
         }
 
         [Fact]
@@ -35,31 +43,33 @@ namespace MiroLix.Tests
             Assert.Equal(0, p.ExitCode);
             Assert.False(File.Exists(Path.Combine(dir, Setup.ExeName)));
             Assert.True(File.Exists(Path.Combine(data, "settings.json")));
-            var until = DateTime.Now.AddSeconds(10);
-            while (Directory.Exists(dir) && DateTime.Now < until) Thread.Sleep(100);
-            Assert.False(Directory.Exists(dir));
+            AssertRemovedSoon(dir);
         }
 
         [Fact]
-        public void SilentUninstallWithoutDirTakesTheRegisteredFolderThenTheDefault()
+        public void SilentUpdateAndUninstallWithoutDirTakeTheRegisteredFolderThenTheDefault()
         {
             // Mono keeps HKCU under the HOME that a process starts with; the README's test command
-            // gives this process a temp HOME, and the uninstaller gets the same one.
+            // gives this process a temp HOME, and the installer and uninstaller get the same one.
             string home = Environment.GetEnvironmentVariable("HOME");
             Assert.StartsWith(Path.GetTempPath(), home);
             string registered = Harness.TempDir();
             string fallback = Path.Combine(home, ".local", "share", "Programs", Setup.AppName);
-            foreach (string dir in new[] { registered, fallback })
-            {
-                Directory.CreateDirectory(dir);
-                File.WriteAllText(Path.Combine(dir, Setup.ExeName), "app");
-            }
+            Directory.CreateDirectory(fallback);
+            File.WriteAllText(Path.Combine(fallback, Setup.ExeName), "app");
             using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\TalvoVex"))
                 key.SetValue("InstallLocation", registered);
+            using (var server = new ReleaseStub(Harness.TempFile(1000)))
+                Assert.Equal(0, Harness.Run(Harness.Exe, "/silent /server " + server.Url + " /no-system", home).ExitCode);
+            Assert.True(File.Exists(Path.Combine(registered, Setup.UninstallerName)));
 
-            Assert.Equal(0, Harness.Run(Uninstaller(), "/silent /uninstall", home).ExitCode);
+            // A setup run from outside removes the registered folder's uninstaller and the folder, not itself.
+            string setup = Uninstaller();
+            Assert.Equal(0, Harness.Run(setup, "/silent /uninstall", home).ExitCode);
             Assert.False(File.Exists(Path.Combine(registered, Setup.ExeName)));
-            Assert.True(File.Exists(Path.Combine(fallback, Setup.ExeName)));
+            Assert.Equal("app", File.ReadAllText(Path.Combine(fallback, Setup.ExeName)));
+            AssertRemovedSoon(registered);
+            Assert.True(File.Exists(setup));
             // That uninstall removed the key, so the next one falls back to the default folder.
             Assert.Equal(0, Harness.Run(Uninstaller(), "/silent /uninstall", home).ExitCode);
             Assert.False(File.Exists(Path.Combine(fallback, Setup.ExeName)));
