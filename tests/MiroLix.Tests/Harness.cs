@@ -68,10 +68,11 @@ namespace MiroLix.Tests
             return p;
         }
 
-        // The silent install as the tests run it: into D, without shortcuts or the uninstall entry.
+        // The silent install as the tests run it: into D (null leaves the folder to the installer),
+        // without shortcuts or the uninstall entry.
         public static Process SilentInstall(string server, string dir, string home)
         {
-            return Run(Exe, "/silent /server " + server + " /dir \"" + dir + "\" /no-system", home);
+            return Run(Exe, "/silent /server " + server + (dir == null ? "" : " /dir \"" + dir + "\"") + " /no-system", home);
         }
     }
 

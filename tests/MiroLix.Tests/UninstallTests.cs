@@ -60,7 +60,7 @@ namespace MiroLix.Tests
             using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\TalvoVex"))
                 key.SetValue("InstallLocation", registered);
             using (var server = new ReleaseStub(Harness.TempFile(1000)))
-                Assert.Equal(0, Harness.Run(Harness.Exe, "/silent /server " + server.Url + " /no-system", home).ExitCode);
+                Assert.Equal(0, Harness.SilentInstall(server.Url, null, home).ExitCode);
             Assert.True(File.Exists(Path.Combine(registered, Setup.UninstallerName)));
 
             // A setup run from outside removes the registered folder's uninstaller and the folder, not itself.
