@@ -273,7 +273,7 @@ namespace MiroLix
             {
                 Process.Start(new ProcessStartInfo
                 {
-                    FileName = Path.Combine(dir, "TalvoVex.exe"),
+                    FileName = Path.Combine(dir, Setup.ExeName),
                     WorkingDirectory = dir,
                     UseShellExecute = true
                 });
