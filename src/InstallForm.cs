@@ -202,7 +202,7 @@ namespace MiroLix
                 // Release size in MB for the progress text; e.g. 52428800 bytes gives 50 MB.
                 double mb = release.Size / 1048576.0;
 
-                string zip = Setup.Download(server, release, (got, total) =>
+                string downloaded = Setup.Download(server, release, (got, total) =>
                 {
                     // Integer percent of the bytes received so far, clamped to 100 and 0 when the
                     // total is unknown; e.g. got 3 MB of total 12 MB gives 3*100/12 = 25.
@@ -220,7 +220,7 @@ namespace MiroLix
                 }, () => cancelRequested);
 
                 Say("Đang cài…", false);
-                Setup.PlaceFiles(zip, dir);
+                Setup.PlaceFiles(downloaded, dir);
                 Setup.Register(dir, makeDesktop);
 
                 if (!Setup.HasWebView2())
