@@ -506,9 +506,9 @@ namespace MiroLix
 
             if (Flag(args, "/uninstall"))
             {
-                string self = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                string selfDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 // Without a registered location, the folder this uninstaller runs from is used.
-                return Uninstall(InstalledDir() ?? self);
+                return Uninstall(InstalledDir() ?? selfDir);
             }
 
             Application.Run(new InstallForm(server));
